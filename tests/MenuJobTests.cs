@@ -75,15 +75,27 @@ namespace jp.sytelio.file.dxf.tests
 			Assert.Empty(Application.OpenForms.OfType<PositionForm>());
 		}
 
-		// A straight rail, a curve, a junction and a slope, saved by 線路データ保存 into an empty world.
-		private void saveSample()
+		// A new voxel at x, 2, 1 for a rail.
+		private static TrafficVoxel cell(int x)
 		{
-			new SingleRailRoad(TrafficVoxel.getOrCreate(new Location(2, 2, 1)), RailPattern.get(d(0), d(4)));
-			new SingleRailRoad(TrafficVoxel.getOrCreate(new Location(3, 2, 1)), RailPattern.get(d(2), d(7)));
-			new JunctionRailRoad(TrafficVoxel.getOrCreate(new Location(4, 2, 1)), RailPattern.getJunction(d(2), d(5), d(6)));
-			SlopeRailRoad.createSlope(new Location(2, 5, 1), d(2));
+			return TrafficVoxel.getOrCreate(new Location(x, 2, 1));
+		}
+
+		// Saves by 線路データ保存, then leaves an empty world to load into.
+		private void save()
+		{
 			click("線路データ保存");
 			newWorld();
+		}
+
+		// A straight rail, a curve, a junction and a slope.
+		private void saveSample()
+		{
+			new SingleRailRoad(cell(2), RailPattern.get(d(0), d(4)));
+			new SingleRailRoad(cell(3), RailPattern.get(d(2), d(7)));
+			new JunctionRailRoad(cell(4), RailPattern.getJunction(d(2), d(5), d(6)));
+			SlopeRailRoad.createSlope(new Location(2, 5, 1), d(2));
+			save();
 		}
 
 		[Fact]
@@ -149,10 +161,9 @@ namespace jp.sytelio.file.dxf.tests
 		[Fact]
 		public void railSharperThan135DegreesIsNotLaid()
 		{
-			new SingleRailRoad(TrafficVoxel.getOrCreate(new Location(2, 2, 1)), RailPattern.get(d(0), d(2)));
-			new SingleRailRoad(TrafficVoxel.getOrCreate(new Location(3, 2, 1)), RailPattern.get(d(0), d(3)));
-			click("線路データ保存");
-			newWorld();
+			new SingleRailRoad(cell(2), RailPattern.get(d(0), d(2)));
+			new SingleRailRoad(cell(3), RailPattern.get(d(0), d(3)));
+			save();
 			load(0, 0);
 			Assert.Equal(0, bits(2, 2, 1));
 			Assert.Equal(0x09, bits(3, 2, 1));
