@@ -72,7 +72,7 @@ namespace freetrain.world
 	public class Direction
 	{
 		public readonly int index;
-		public readonly int offsetX, offsetY;
+		internal readonly int offsetX, offsetY;
 		private static readonly Direction[] all = new Direction[8];
 
 		static Direction()
