@@ -168,5 +168,14 @@ namespace jp.sytelio.file.dxf.tests
 			Assert.Equal(0, bits(2, 2, 1));
 			Assert.Equal(0x09, bits(3, 2, 1));
 		}
+
+		// A lone line drawn by hand gives its cell one direction, which is no rail.
+		[Fact]
+		public void loneLineLaysNoRail()
+		{
+			File.WriteAllText("rail.dxf", "0\nLINE\n8\nRAIL\n10\n1.5\n20\n-1.5\n30\n0\n11\n1.5\n21\n-1\n31\n0\n0\nEOF\n");
+			load(0, 0);
+			Assert.Equal(0, bits(1, 1, 1));
+		}
 	}
 }

@@ -150,6 +150,11 @@ namespace jp.sytelio.file.dxf
 								// Chained from the previous hit, so a single-bit pattern gives se
 								// of -1.
 								int se=searchBit(bt,fi+1);
+								// 方向が一つだけなら線路にならないので無視する
+								if(se < 0)
+								{
+									continue;
+								}
 								int th=searchBit(bt,se+1);
 								// 指定場所を得る
 								TrafficVoxel v = TrafficVoxel.getOrCreate(lo);

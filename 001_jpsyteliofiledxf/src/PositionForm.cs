@@ -86,10 +86,12 @@ namespace jp.sytelio.file.dxf
 		}
 		private void onClick_btnSubmit(object sender,System.EventArgs e)
 		{
-			// int.Parse throws on empty or non-numeric input, so the text boxes must hold whole
-			// numbers.
-			int x=int.Parse(tbxXPos.Text);
-			int y=int.Parse(tbxYPos.Text);
+			// The text boxes must hold whole numbers; on empty or other text the form stays open.
+			int x,y;
+			if(!int.TryParse(tbxXPos.Text,out x) || !int.TryParse(tbxYPos.Text,out y))
+			{
+				return;
+			}
 			// The form stays open until exec closes it, which happens before any track is laid.
 			m_dtr.exec(x,y);
 		}
