@@ -70,11 +70,11 @@ namespace jp.sytelio.file.dxf
 						// Row-major index with x fastest, matching the m_lz * m_ly * m_lx arrays.
 						int		idx		= loc.z * m_ly * m_lx + loc.y * m_lx + loc.x;
 						if( voxel is freetrain.world.TrafficVoxel ) {
-							freetrain.world.TrafficVoxel m2 = (freetrain.world.TrafficVoxel)voxel;
-							if( m2.railRoad != null ) {
+							freetrain.world.TrafficVoxel traffic = (freetrain.world.TrafficVoxel)voxel;
+							if( traffic.railRoad != null ) {
 								// typ は最低値を1にして上に上る向きを値で示す。
-								if( m2.railRoad is SlopeRailRoad ) {
-									SlopeRailRoad r = (SlopeRailRoad)m2.railRoad;
+								if( traffic.railRoad is SlopeRailRoad ) {
+									SlopeRailRoad r = (SlopeRailRoad)traffic.railRoad;
 									// Only the lowest level of a slope is recorded; its other
 									// levels are skipped entirely, so they set no pattern bits and
 									// add nothing to iC.
@@ -84,7 +84,7 @@ namespace jp.sytelio.file.dxf
 									// direction.
 									typ[idx] = (byte)( r.climbDir.index + 1 );
 								}
-								RailPattern	p = m2.railRoad.getPattern();
+								RailPattern	p = traffic.railRoad.getPattern();
 								// Each of the eight directions with rail sets one bit in ptn. iC
 								// gains one per railed voxel, plus one more when a third direction
 								// is found.
