@@ -34,7 +34,7 @@ namespace jp.sytelio.file.dxf
 		}
 
 		private static void renewLZYX() {
-			freetrain.world.World	w = freetrain.world.World.world;
+			World	w = World.world;
 			m_wz = w.size.z;	m_wy = w.size.y;	m_wx = w.size.x;
 			m_lz = 0;	m_ly = 0;	m_lx = 0;
 			for( int z = 0; z < m_wz; z++ ) {
@@ -69,8 +69,8 @@ namespace jp.sytelio.file.dxf
 						Voxel	voxel	= World.world[loc];
 						// Row-major index with x fastest, matching the m_lz * m_ly * m_lx arrays.
 						int		idx		= loc.z * m_ly * m_lx + loc.y * m_lx + loc.x;
-						if( voxel is freetrain.world.TrafficVoxel ) {
-							freetrain.world.TrafficVoxel traffic = (freetrain.world.TrafficVoxel)voxel;
+						if( voxel is TrafficVoxel ) {
+							TrafficVoxel traffic = (TrafficVoxel)voxel;
 							if( traffic.railRoad != null ) {
 								// typ は最低値を1にして上に上る向きを値で示す。
 								if( traffic.railRoad is SlopeRailRoad ) {
