@@ -175,14 +175,14 @@ namespace jp.sytelio.file.dxf
 										continue;
 									}
 									RailPattern pattern = RailPattern.get(f, s);
-									SingleRailRoad r = new SingleRailRoad(v, pattern);
+									new SingleRailRoad(v, pattern);
 								}
 								else
 								{
 									// 分岐
 									Direction t=Direction.get(th);
 									RailPattern pattern = RailPattern.getJunction(f,s,t);
-									JunctionRailRoad r = new JunctionRailRoad(v, pattern);
+									new JunctionRailRoad(v, pattern);
 								}
 							}
 						}
